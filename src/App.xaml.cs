@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace PetriNetSharp
+{
+    public partial class App : Application
+    {
+    }
+}
