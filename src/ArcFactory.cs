@@ -6,8 +6,6 @@ using System.Windows.Media;
 using System.Diagnostics;
 namespace PetriNetSharp
 {
-    public delegate void ArcFinishedEvent(Arc arc);
-    public delegate void ArcCancelledEvent(string reason);
     /// <summary>
     /// Builds one arc from two clicks: the first sets the start object, the second sets the end,
     /// which must be of the other kind.

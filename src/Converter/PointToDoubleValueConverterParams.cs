@@ -2,6 +2,7 @@ using System;
 
 namespace PetriNetSharp.Converter
 {
+    // define the type of params it can convert into a double
     /// <summary>
     /// This enum is to be combined with 
     /// Parameter.
@@ -10,6 +11,7 @@ namespace PetriNetSharp.Converter
     {
         /// <summary>
         /// Indiciates that the system should convert the Point to the X value 
+        /// Picks the X part of a Point, for the X1 and X2 line bindings.
         /// </summary>
         X,
         /// <summary>
