@@ -5,7 +5,7 @@ namespace PetriNetSharp.Engine
 {
     /// <summary>
     /// A place holds tokens. While the net is stopped its starting tokens are edited; while it
-    /// runs, firing transitions move its running tokens, which never pass MaxTokens.
+    /// runs, the transitions that fire move its running tokens.
     /// </summary>
     public class Place : PetriObject
     {
