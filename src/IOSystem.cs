@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Xml;
@@ -164,7 +165,7 @@ namespace PetriNetSharp
                 XElement placeElement = new XElement(PLACE_NAME,
                     new XAttribute(UID_ATTRIBUTE, outerPlace.UID),
                     new XAttribute(NAME_ATTRIBUTE, outerPlace.Name),
-                    new XAttribute(LOCATION_ATTRIBUTE, outerPlace.Location.ToString()),
+                    new XAttribute(LOCATION_ATTRIBUTE, outerPlace.Location.ToString(CultureInfo.InvariantCulture)),
                     new XAttribute(TOKEN_ATTRIBUTE, outerPlace.StartingTokens.ToString()),
                     new XAttribute(MAX_TOKEN_ATTRIBUTE, outerPlace.MaxTokens.ToString()));
 
@@ -177,7 +178,7 @@ namespace PetriNetSharp
                 XElement transitionElement = new XElement(TRANSITION_NAME,
                     new XAttribute(UID_ATTRIBUTE, transition.UID),
                     new XAttribute(NAME_ATTRIBUTE, transition.Name),
-                    new XAttribute(LOCATION_ATTRIBUTE, transition.Location.ToString()),
+                    new XAttribute(LOCATION_ATTRIBUTE, transition.Location.ToString(CultureInfo.InvariantCulture)),
                     new XAttribute(TOKENS_TO_TRANSFER, transition.TokensToTransfer.ToString())
                     );
 

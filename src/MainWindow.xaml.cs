@@ -443,6 +443,9 @@ namespace PetriNetSharp {
                 image.Frames.Add(BitmapFrame.Create(bmp));
                 Image printImage = new Image();
                 printImage.Source = image.Frames[0];
+                // PrintVisual lays nothing out, so the image is sized to the bitmap here.
+                printImage.Measure(new Size(width, height));
+                printImage.Arrange(new Rect(0, 0, width, height));
                 printDialog.PrintVisual(printImage, "PetriNetSharp - " + ioSystem.CurrentFile);
             }
         }
@@ -461,15 +464,17 @@ namespace PetriNetSharp {
                 RenderTargetBitmap bmp = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Default);
                 bmp.Render(graphCanvas);
                 BitmapEncoder encoder = null;
-                string extension = System.IO.Path.GetExtension(file);
+                string extension = System.IO.Path.GetExtension(file).ToLowerInvariant();
                 if (extension.Equals(pngExt)) {
                     encoder = new PngBitmapEncoder();
                 } else if (extension.Equals(jpgExt)) {
                     encoder = new JpegBitmapEncoder();
                 } else if (extension.Equals(gifExt)) {
-                    // Only .png, .jpg and .gif pick an encoder; the extension test is
-                    // case-sensitive, so ".PNG" leaves the encoder null as well.
                     encoder = new GifBitmapEncoder();
+                } else {
+                    // Only .png, .jpg and .gif pick an encoder, in any case.
+                    System.Windows.MessageBox.Show("Export writes only PNG, JPG or GIF images.", "Unable to export", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
                 try {
                     using (Stream stream = File.Create(file)) {
@@ -565,6 +570,9 @@ namespace PetriNetSharp {
         void Load(string file) {
             try {
                 PetriNetGraph loaded = ioSystem.Load(file);
+                // A running graph is stopped first, so Auto's timer and the running panel do not
+                // carry over to the loaded graph.
+                if (graph.IsRunning) StopGraph();
                 // The window's handlers are moved from the old graph to the new one. This stops
                 // the old graph from calling back into the window, and it means the new graph's
                 // running and fire state drives the side panels and the fire button.

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Linq;
 using System.Windows;
 using PetriNetSharp.Engine;
@@ -48,6 +50,29 @@ namespace PetriNetSharp.Tests
             Assert.Equal(new[] { input.UID }, loadedTransition.InputPlaces.Select(p => p.UID));
             Assert.Equal(new[] { output.UID }, loadedTransition.OutputPlaces.Select(p => p.UID));
             Assert.Equal(file, ioSystem.CurrentFile);
+        }
+
+        [Fact]
+        public void ASaveMadeUnderACommaDecimalCultureLoadsBack()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                PetriNetGraph graph = new PetriNetGraph();
+                Place place = graph.AddPlace(new Point(10.5, 20.25));
+                Transition transition = graph.AddTransition(new Point(30.75, 40.5));
+
+                ioSystem.SaveAs(graph, file);
+                PetriNetGraph loaded = ioSystem.Load(file);
+
+                Assert.Equal(new Point(10.5, 20.25), loaded.GetPlace(place.UID).Location);
+                Assert.Equal(new Point(30.75, 40.5), loaded.GetTransition(transition.UID).Location);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

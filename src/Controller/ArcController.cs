@@ -217,8 +217,7 @@ namespace PetriNetSharp.Controller
             // kill off the blur effect
             this.View.Effect = null;
 
-            // IsRunningChanged is not removed here, so after Model or View is replaced, the old
-            // transition still calls TransitionIsRunningChangedListener.
+            Model.Transition.IsRunningChanged -= TransitionIsRunningChangedListener;
             Model.Transition.Fired -= ShowFireHighlight;
         }
 

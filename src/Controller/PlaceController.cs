@@ -222,8 +222,8 @@ namespace PetriNetSharp.Controller
             this.View.SetBinding(PlaceView.PlaceNameIsEnabledProperty, placeNameIsEnabledBinding);
 
             this.View.ToolTip = toolTip;
-            // Fills the tooltip text once now; after this, only the model's token events refresh
-            // it.
+            // Fills the tooltip text once now; after this, the model's token and running events
+            // refresh it.
             UpdateToolTipText();
 
             Model.RunningTokensChanged += UpdateToolTipText;
@@ -251,12 +251,13 @@ namespace PetriNetSharp.Controller
         }
 
         /// <summary>
-        /// Rebinds the token display to the matching property and hides the context menu while
-        /// running, so the net cannot be edited mid-run.
+        /// Rebinds the token display to the matching property, rebuilds the tooltip for the new
+        /// mode and hides the context menu while running, so the net cannot be edited mid-run.
         /// </summary>
         private void IsRunningChangedListener()
         {
             SetTokenBinding();
+            UpdateToolTipText();
             if (Model.IsRunning)
             {
                 this.View.ContextMenu = null;

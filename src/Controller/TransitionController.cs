@@ -132,6 +132,8 @@ namespace PetriNetSharp.Controller
                 BindingOperations.ClearBinding(View, Canvas.TopProperty);
             if (BindingOperations.IsDataBound(View, Canvas.LeftProperty))
                 BindingOperations.ClearBinding(View, Canvas.LeftProperty);
+            if (BindingOperations.IsDataBound(View, TransitionView.TransitionNameIsEnabledProperty))
+                BindingOperations.ClearBinding(View, TransitionView.TransitionNameIsEnabledProperty);
             if (BindingOperations.IsDataBound(tokensToTransferSlider, Slider.ValueProperty))
                 BindingOperations.ClearBinding(tokensToTransferSlider, Slider.ValueProperty);
 
@@ -140,12 +142,10 @@ namespace PetriNetSharp.Controller
 
             Model.Invalidated -= new Action(Invalidate);
             Model.ConnectedPlacesChanged -= new Action(SetToolTipText);
-            // Only NameChanged is removed per place here. The token-count handlers added in
-            // AttachPlacePropertyListeners stay subscribed on places still connected.
             foreach (Engine.Place place in Model.InputPlaces)
-                place.NameChanged -= new Action(SetToolTipText);
+                RemovePlacePropertyListeners(place);
             foreach (Engine.Place place in Model.OutputPlaces)
-                place.NameChanged -= new Action(SetToolTipText);
+                RemovePlacePropertyListeners(place);
             Model.PlaceConnected -= new Engine.PlaceConnectionEventHandler(AttachPlacePropertyListeners);
             model.PlaceDisconnected -= new Engine.PlaceConnectionEventHandler(RemovePlacePropertyListeners);
             Model.IsRunningChanged -= new Action(IsRunningChangedListener);
@@ -241,6 +241,9 @@ namespace PetriNetSharp.Controller
         /// </summary>
         private void IsRunningChangedListener()
         {
+            // The places have started or stopped already, so the tooltip shows the counts of the
+            // new mode.
+            SetToolTipText();
             if (Model.IsRunning)
             {
                 View.ContextMenu = null;

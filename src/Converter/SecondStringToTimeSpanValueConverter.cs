@@ -16,10 +16,8 @@ namespace PetriNetSharp.Converter
             int result;
             Debug.Assert(int.TryParse(value.ToString(), out result), "SecondStringToTimeSpan convert value was not an integer", "SecondStringToTimeSpan had Convert called with a value whose ToString() is not an integer");
 
-            // Values that are not integers throw here in release builds. Every conversion also
-            // shows a message box.
+            // Values that are not integers throw here in release builds.
             result = int.Parse(value.ToString());
-            MessageBox.Show(String.Format("Converting string to seconds: {0}", result));
             return new TimeSpan(0,0,result);
         }
 

@@ -194,6 +194,9 @@ namespace PetriNetSharp.Engine
 
         public void DeleteArc(Arc arc)
         {
+            // The arc stops listening to its ends, which stay in the net.
+            arc.Start.Invalidated -= arc.Invalidate;
+            arc.End.Invalidated -= arc.Invalidate;
             arc.Transition.DisconnectPlace(arc.Place);
             arcs.Remove(arc);
         }
