@@ -21,7 +21,7 @@ namespace PetriNetSharp
         /// <summary>
         /// File extension to use when saving pns files
         /// </summary>
-        public const string FILE_EXTENSTION = "*pns";
+        public const string FILE_EXTENSION = "*pns";
 
         /// <summary>
         /// The file dialog filter uses pairs of a label and a pattern.
@@ -102,7 +102,7 @@ namespace PetriNetSharp
         /// <summary>
         /// Attribute name for Arcs, value if UID start of the arc
         /// </summary>
-        private const string START_ATTIBUTE = "Start";
+        private const string START_ATTRIBUTE = "Start";
 
         /// <summary>
         /// Attribute name for Arcs, value is UID end of the arc
@@ -160,14 +160,14 @@ namespace PetriNetSharp
             //store all the data, but in the order: Place, Transition, Arc
 
             //store place data
-            foreach (Place outerPlace in graph.Places)
+            foreach (Place place in graph.Places)
             {
                 XElement placeElement = new XElement(PLACE_NAME,
-                    new XAttribute(UID_ATTRIBUTE, outerPlace.UID),
-                    new XAttribute(NAME_ATTRIBUTE, outerPlace.Name),
-                    new XAttribute(LOCATION_ATTRIBUTE, outerPlace.Location.ToString(CultureInfo.InvariantCulture)),
-                    new XAttribute(TOKEN_ATTRIBUTE, outerPlace.StartingTokens.ToString()),
-                    new XAttribute(MAX_TOKEN_ATTRIBUTE, outerPlace.MaxTokens.ToString()));
+                    new XAttribute(UID_ATTRIBUTE, place.UID),
+                    new XAttribute(NAME_ATTRIBUTE, place.Name),
+                    new XAttribute(LOCATION_ATTRIBUTE, place.Location.ToString(CultureInfo.InvariantCulture)),
+                    new XAttribute(TOKEN_ATTRIBUTE, place.StartingTokens.ToString()),
+                    new XAttribute(MAX_TOKEN_ATTRIBUTE, place.MaxTokens.ToString()));
 
                 root.Add(placeElement);
             }
@@ -191,7 +191,7 @@ namespace PetriNetSharp
                 // Arcs are stored only as UIDs of their start and end; the direction comes from
                 // which UID is the start.
                 XElement arcElement = new XElement(ARC_NAME,
-                    new XAttribute(START_ATTIBUTE, arc.Start.UID),
+                    new XAttribute(START_ATTRIBUTE, arc.Start.UID),
                     new XAttribute(END_ATTRIBUTE, arc.End.UID));
 
                 root.Add(arcElement);
@@ -274,7 +274,7 @@ namespace PetriNetSharp
                 PetriObject end = null;
 
                 // get the attribute value
-                XAttribute attribute = definition.Attribute(START_ATTIBUTE);
+                XAttribute attribute = definition.Attribute(START_ATTRIBUTE);
                 
                 //get the proper object
                 if (PetriNetGraph.IsPlaceUID(attribute.Value))

@@ -66,7 +66,7 @@ namespace PetriNetSharp {
 
             AttachRadioButtonEvents();
             AttachArcFactoryEventListeners();
-            IntializeAutoFire();
+            InitializeAutoFire();
 
             GrowModifySidePanel(null);
         }
@@ -111,7 +111,7 @@ namespace PetriNetSharp {
         /// in code, as StopGraph, ResetGraph and CheckIfGraphCanFire do, starts or stops the timer
         /// directly.
         /// </summary>
-        void IntializeAutoFire() {
+        void InitializeAutoFire() {
             var binding = new Binding();
             binding.Source = autoFireTimer;
             binding.Path = new PropertyPath("IsEnabled");
@@ -193,26 +193,26 @@ namespace PetriNetSharp {
             // The view marks the left click as handled, so the canvas's add-place or
             // add-transition handler does not also run and drop a new object under an existing
             // one.
-            placeView.MouseLeftButtonDown += (esender, se) => {
-                controller.StartMove(se.GetPosition(graphCanvas));
-                se.Handled = true;
+            placeView.MouseLeftButtonDown += (sender, e) => {
+                controller.StartMove(e.GetPosition(graphCanvas));
+                e.Handled = true;
             };
 
-            placeView.MouseLeftButtonUp += (esender, ee) => {
+            placeView.MouseLeftButtonUp += (sender, e) => {
                 controller.EndMove();
             };
 
-            placeView.MouseMove += (msender, me) => {
-                controller.MovePlace(me.GetPosition(graphCanvas));
+            placeView.MouseMove += (sender, e) => {
+                controller.MovePlace(e.GetPosition(graphCanvas));
             };
 
             // The preview handler runs before the view's own MouseLeftButtonDown. While an arc is
             // being drawn, the click is taken as an arc endpoint and marked handled, so no move is
             // started.
-            placeView.PreviewMouseLeftButtonDown += (esender, se) => {
+            placeView.PreviewMouseLeftButtonDown += (sender, e) => {
                 if (arcFactory.IsArcBeingCreated) {
                     arcFactory.AddPetriObject(place);
-                    se.Handled = true;
+                    e.Handled = true;
                 }
             };
             // Focus goes to the newly added view within the canvas focus scope.
@@ -231,23 +231,23 @@ namespace PetriNetSharp {
             controller.Invalidated += DeleteTransition;
             Panel.SetZIndex(transitionView, 1);
 
-            transitionView.MouseLeftButtonDown += (ssender, se) => {
-                controller.StartMove(se.GetPosition(graphCanvas));
-                se.Handled = true;
+            transitionView.MouseLeftButtonDown += (sender, e) => {
+                controller.StartMove(e.GetPosition(graphCanvas));
+                e.Handled = true;
             };
 
-            transitionView.MouseLeftButtonUp += (esender, ee) => {
+            transitionView.MouseLeftButtonUp += (sender, e) => {
                 controller.EndMove();
             };
 
-            transitionView.MouseMove += (msender, me) => {
-                controller.MovePlaceView(me.GetPosition(graphCanvas));
+            transitionView.MouseMove += (sender, e) => {
+                controller.MoveTransition(e.GetPosition(graphCanvas));
             };
 
-            transitionView.PreviewMouseLeftButtonDown += (esender, se) => {
+            transitionView.PreviewMouseLeftButtonDown += (sender, e) => {
                 if (arcFactory.IsArcBeingCreated) {
                     arcFactory.AddPetriObject(transition);
-                    se.Handled = true;
+                    e.Handled = true;
                 }
             };
             FocusManager.SetFocusedElement(graphCanvas, transitionView);
@@ -439,10 +439,10 @@ namespace PetriNetSharp {
                 FindGraphSize(out height, out width);
                 RenderTargetBitmap bmp = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Default);
                 bmp.Render(graphCanvas);
-                PngBitmapEncoder image = new PngBitmapEncoder();
-                image.Frames.Add(BitmapFrame.Create(bmp));
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(bmp));
                 Image printImage = new Image();
-                printImage.Source = image.Frames[0];
+                printImage.Source = encoder.Frames[0];
                 // PrintVisual lays nothing out, so the image is sized to the bitmap here.
                 printImage.Measure(new Size(width, height));
                 printImage.Arrange(new Rect(0, 0, width, height));
@@ -513,9 +513,9 @@ namespace PetriNetSharp {
         }
 
         #region Load/Save
-        string ShowSaveFileDialog(string defaultExtenstion, string filter) {
+        string ShowSaveFileDialog(string defaultExtension, string filter) {
             SaveFileDialog dialog = new SaveFileDialog();
-            dialog.DefaultExt = defaultExtenstion;
+            dialog.DefaultExt = defaultExtension;
             dialog.AddExtension = true;
             dialog.Filter = filter;
             dialog.FilterIndex = 0;

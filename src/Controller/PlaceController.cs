@@ -64,10 +64,10 @@ namespace PetriNetSharp.Controller
                 Model.Invalidate();
             };
 
-            SharpToolTip toolTip = new SharpToolTip();
-            toolTip.Header = "Delete Place";
-            toolTip.Text = "Click this to delete this place from the Petri Net.";
-            deleteMenuItem.ToolTip = toolTip;
+            SharpToolTip deleteToolTip = new SharpToolTip();
+            deleteToolTip.Header = "Delete Place";
+            deleteToolTip.Text = "Click this to delete this place from the Petri Net.";
+            deleteMenuItem.ToolTip = deleteToolTip;
 
             modifyContextMenu.Items.Add(deleteMenuItem);
 

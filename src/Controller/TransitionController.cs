@@ -307,7 +307,7 @@ namespace PetriNetSharp.Controller
             }
         }
 
-        public void MovePlaceView(Point point)
+        public void MoveTransition(Point point)
         {
             if (isMoving)
             {

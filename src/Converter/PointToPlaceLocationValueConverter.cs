@@ -20,15 +20,15 @@ namespace PetriNetSharp.Converter
 
             // The casts throw in release builds if the value isn't a Point or the parameter isn't
             // the enum.
-            Point p = (Point)value;
-            PointToDoubleValueConverterParams v = (PointToDoubleValueConverterParams)parameter;
-            if (v == PointToDoubleValueConverterParams.X)
+            Point point = (Point)value;
+            PointToDoubleValueConverterParams converterParams = (PointToDoubleValueConverterParams)parameter;
+            if (converterParams == PointToDoubleValueConverterParams.X)
             {
-                return p.X - (PlaceView.PlaceWidth / 2.0);
+                return point.X - (PlaceView.PlaceWidth / 2.0);
             }
-            else if (v == PointToDoubleValueConverterParams.Y)
+            else if (converterParams == PointToDoubleValueConverterParams.Y)
             {
-                return p.Y - (PlaceView.PlaceHeight / 2.0);
+                return point.Y - (PlaceView.PlaceHeight / 2.0);
             }
             else
                 throw new Exception("Inproper parameter passed to PointToPlaceLocationConverter");
