@@ -18,9 +18,7 @@ namespace PetriNetSharp.Converter
             //debug assertion
             Debug.Assert(value is bool, "InvertBooleanConvert passed value not of type Boolean", "InvertBooleanValueConverter Convert was called with parameter value not being of type Boolean");
 
-            Boolean valueAsBoolean = (bool)value;
-
-            return !valueAsBoolean;
+            return !(bool)value;
             
         }
 
@@ -29,9 +27,7 @@ namespace PetriNetSharp.Converter
             //debug assertion
             Debug.Assert(value is bool, "InvertBooleanConvert passed value not of type Boolean", "InvertBooleanValueConverter ConvertBack was called with parameter value not being of type Boolean");
 
-            Boolean valueAsBoolean = (bool)value;
-
-            return !valueAsBoolean;
+            return !(bool)value;
         }
     }
 }

@@ -17,10 +17,7 @@ namespace PetriNetSharp.Converter
             // A value that isn't a string gives null, which formats as an empty name after "Place:
             // ".
             String placeName = value as String;
-            String newHeader = "";
-            newHeader = String.Format("Place: {0}", placeName);
-
-            return newHeader;
+            return String.Format("Place: {0}", placeName);
         }
 
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

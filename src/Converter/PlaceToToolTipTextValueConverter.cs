@@ -16,11 +16,7 @@ namespace PetriNetSharp.Converter
         {
             int tokens = (int)value;
 
-            String toolTipText = "";
-
-            toolTipText = String.Format("Tokens: {0}", tokens);
-
-            return toolTipText;
+            return String.Format("Tokens: {0}", tokens);
             
         }
 

@@ -27,11 +27,11 @@ namespace PetriNetSharp.Converter
             {
                 // For example, with a TransitionWidth of 40, a centre X of 100 becomes a left edge
                 // of 80.
-                return (double)(point.X - (TransitionView.TransitionWidth/2.0));
+                return point.X - (TransitionView.TransitionWidth/2.0);
             }
             else if (converterParams == PointToDoubleValueConverterParams.Y)
             {
-                return (double)(point.Y - (TransitionView.TransitionHeight / 2.0));
+                return point.Y - (TransitionView.TransitionHeight / 2.0);
             }
             else
                 throw new Exception("Inproper parameter passed to PointToTransitionLocationValueConverter");

@@ -16,10 +16,7 @@ namespace PetriNetSharp.Converter
             // A value that isn't a string gives a null name, which formats as "Transition: " with
             // nothing after it.
             String transitionName = value as String;
-            String newHeader = "";
-            newHeader = String.Format("Transition: {0}", transitionName);
-
-            return newHeader;
+            return String.Format("Transition: {0}", transitionName);
         }
 
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
