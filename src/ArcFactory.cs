@@ -1,5 +1,6 @@
 using System;
 using PetriNetSharp.Engine;
+using PetriNetSharp.Controller;
 using System.Windows.Shapes;
 using System.Windows;
 using System.Windows.Media;
@@ -125,7 +126,7 @@ namespace PetriNetSharp
             // Looks up the brush from resources on a fresh Line; it throws if the resource is
             // missing.
             lineArc.Stroke = (Brush)lineArc.FindResource("ArcCreationBrush");
-            lineArc.StrokeThickness = 4;
+            lineArc.StrokeThickness = ArcController.ARC_STROKE_THICKNESS;
             arc = null;
             start = null;
             end = null;

@@ -540,7 +540,7 @@ namespace PetriNetSharp {
         }
 
         void SaveAs() {
-            string file = ShowSaveFileDialog("*pns", "PetriNetSharp Graphs|*.pns|All Files|*.*");
+            string file = ShowSaveFileDialog(IOSystem.FILE_EXTENSION, IOSystem.FILE_SAVE_FILTER);
             if (!string.IsNullOrEmpty(file)) {
                 ioSystem.SaveAs(graph, file);
             }
@@ -551,7 +551,7 @@ namespace PetriNetSharp {
             if (ioSystem.HasAFile) {
                 ioSystem.Save(graph);
             } else {
-                string file = ShowSaveFileDialog("*pns", "PetriNetSharp Graphs|*.pns|All Files|*.*");
+                string file = ShowSaveFileDialog(IOSystem.FILE_EXTENSION, IOSystem.FILE_SAVE_FILTER);
                 if (!string.IsNullOrEmpty(file)) {
                     ioSystem.SaveAs(graph, file);
                 }
